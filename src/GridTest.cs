@@ -1,0 +1,217 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Mirror;
+using System.IO;
+
+public class GridTest : NetworkBehaviour
+{
+    public GameObject cellPrefab;
+
+    [SyncVar] private int gridWidth;
+    [SyncVar] private int gridHeight;
+    [SyncVar] private float cellSize;
+
+    [Command]
+    public void CmdGenerateGridFromContextMenu(int width, int height, float size)
+    {
+        gridWidth = width;
+        gridHeight = height;
+        cellSize = size;
+
+        GenerateGrid(width, height, size); // Генерация на сервере
+
+        RpcGenerateGrid(width, height, size); // Отправка всем клиентам
+    }
+
+    [ClientRpc]
+    private void RpcGenerateGrid(int width, int height, float size)
+    {
+        if (!isServer)
+        {
+            GenerateGrid(width, height, size); // Генерация на клиентах
+        }
+    }
+
+    public void GenerateGridFromContextMenu(int width, int height, float size)
+    {
+        if (isServer)
+        {
+            CmdGenerateGridFromContextMenu(width, height, size);
+        }
+        else
+        {
+            Debug.LogWarning("Only server can call this command.");
+        }
+    }
+
+    private List<GameObject> gridCells = new List<GameObject>();
+
+    private void GenerateGrid(int width, int height, float size)
+    {
+        ClearGrid();
+
+        gridWidth = width;
+        gridHeight = height;
+        cellSize = size;
+
+        for (int y = 0; y < height; y++)
+        {
+            for (int x = 0; x < width; x++)
+            {
+                Vector3 position = new Vector3(x * size, y * size, 0);
+
+                GameObject cell = Instantiate(cellPrefab, position, Quaternion.identity, this.transform);
+
+                Vector3 currentScale = cell.transform.localScale;
+                Vector3 newScale = new Vector3(currentScale.x * cellSize, currentScale.y * cellSize, 1);
+                cell.transform.localScale = newScale;
+
+                if (isServer)
+                {
+                    NetworkServer.Spawn(cell);
+                }
+
+                gridCells.Add(cell); // Добавляем в список
+            }
+        }
+    }
+
+    private void ClearGrid()
+    {
+        if (gridCells.Count > 0)
+        {
+            foreach (GameObject cell in gridCells)
+            {
+                if (isServer)
+                {
+                    NetworkServer.Destroy(cell); // Удаление на сервере
+                }
+                else
+                {
+                    Destroy(cell); // Удаление на клиенте
+                }
+            }
+
+            gridCells.Clear(); // Очищаем список
+        }
+    }
+
+    public Vector3 GetNearestCellCenter(Vector3 position)
+    {
+        int cellX = Mathf.RoundToInt(position.x / cellSize);
+        int cellY = Mathf.RoundToInt(position.y / cellSize);
+
+        int clampedX = Mathf.Clamp(cellX, 0, gridWidth - 1);
+        cellY = Mathf.Clamp(cellY, 0, gridHeight - 1);
+
+        Vector3 snappedPosition = new Vector3(clampedX * cellSize, cellY * cellSize, -0.1f);
+        
+        return snappedPosition;
+    }
+
+    [System.Serializable]
+    public class SceneState
+    {
+        public GridState gridState;
+        public List<ObjectState> objectsStates = new List<ObjectState>();
+    }
+
+    [System.Serializable]
+    public class GridState
+    {
+        public int width;
+        public int height;
+        public float cellSize;
+    }
+
+    [System.Serializable]
+    public class ObjectState
+    {
+        public Vector3 position;
+        public float angle;
+        public float scale;
+        public string prefabName;
+    }
+
+    
+    [Server]
+    public void SaveSceneState(string filePath)
+    {
+        SceneState sceneState = new SceneState
+        {
+            gridState = new GridState
+            {
+                width = gridWidth,
+                height = gridHeight,
+                cellSize = cellSize
+            }
+        };
+
+        foreach (SaveableObject saveable in FindObjectsOfType<SaveableObject>())
+        {
+            var obj = saveable.gameObject;
+            ObjectState objState = new ObjectState
+            {
+                position = obj.transform.position,
+                angle = obj.transform.rotation.eulerAngles.z,
+                scale = obj.transform.localScale.y,
+                prefabName = saveable.prefabName
+            };
+            sceneState.objectsStates.Add(objState);
+        }
+
+        string json = JsonUtility.ToJson(sceneState);
+        File.WriteAllText(filePath, json);
+    }
+
+    
+    [Server]
+    public void LoadSceneState(string filePath)
+    {
+        if (!File.Exists(filePath))
+        {
+            Debug.Log($"Файл не найден: {filePath}");
+            return;
+        }
+
+        ClearGrid();
+
+        string json = File.ReadAllText(filePath);
+        SceneState sceneState = JsonUtility.FromJson<SceneState>(json);
+
+        CmdGenerateGridFromContextMenu(
+            sceneState.gridState.width,
+            sceneState.gridState.height,
+            sceneState.gridState.cellSize
+        );
+
+        foreach (var objState in sceneState.objectsStates)
+        {
+            CmdCreateObject(objState.prefabName, objState.position, objState.angle, objState.scale);
+        }
+    }
+
+
+    [Command]
+    private void CmdCreateObject(string prefabName, Vector3 position, float angle, float scale, NetworkConnectionToClient conn = null)
+    {
+        GameObject objectPrefab = Resources.Load<GameObject>("Prefabs/" + prefabName);
+        if (objectPrefab == null)
+        {
+            Debug.LogError($"Префаб не найден: {prefabName}");
+            return;
+        }
+
+        GameObject obj = Instantiate(objectPrefab, position, Quaternion.Euler(0, 0, angle));
+        obj.transform.localScale = new Vector3(obj.transform.localScale.x, scale, obj.transform.localScale.z);
+        NetworkServer.Spawn(obj, conn);
+    }
+
+    public override void OnStartServer()
+    {
+        base.OnStartServer();
+
+        string filePath = Application.persistentDataPath + "/sceneState.json";
+        LoadSceneState(filePath);
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SaveableObject : MonoBehaviour
+{
+    public string prefabName;
+}
