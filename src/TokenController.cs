@@ -13,6 +13,13 @@ public class TokenController : NetworkBehaviour
     private SpriteRenderer spriteRenderer;
 
     [SyncVar(hook = nameof(OnColorChanged))] public Color tokenColor;
+
+    // What Mirror's weaver makes for the SyncVar: sets it and calls its hook
+    public Color NetworktokenColor
+    {
+        get => tokenColor;
+        set { Color old = tokenColor; tokenColor = value; OnColorChanged(old, value); }
+    }
     
     public GameObject _thisToken;
 
