@@ -309,15 +309,18 @@ namespace UnityEngine
             Input.up[button] = true;
         }
 
-        // The screen as text: each active object with its place, turn, scale and what it shows; lines with the filter.
+        // The screen as text: each active object with its place, turn, scale and what it shows; with a filter, the objects
+        // whose line holds it, and their children.
         static string Show(string filter)
         {
             var screen = new StringBuilder();
+            int shownFrom = -1;
             foreach (GameObject g in Scene())
             {
                 Transform t = g.transform;
                 var line = new StringBuilder();
                 for (Transform p = t.parent; p != null; p = p.parent) line.Append("  ");
+                if (line.Length <= shownFrom) shownFrom = -1;
                 line.Append($"{g.name} [{g.tag}] at {t.position} turn {t.rotation.eulerAngles.z.ToString("0.#", CultureInfo.InvariantCulture)} scale {t.localScale}");
                 foreach (Component c in g.components)
                     line.Append(c switch
@@ -334,7 +337,8 @@ namespace UnityEngine
                         Button => " button",
                         _ => ""
                     });
-                if (line.ToString().Contains(filter)) screen.AppendLine(line.ToString());
+                if (shownFrom < 0 && line.ToString().Contains(filter)) shownFrom = line.Length - line.ToString().TrimStart().Length;
+                if (shownFrom >= 0) screen.AppendLine(line.ToString());
             }
             return screen.ToString();
         }
