@@ -37,7 +37,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public float distance;
     }
 
     public static class Physics2D
@@ -50,7 +49,7 @@ namespace UnityEngine
                        let t = c.Hit(origin, direction, distance)
                        where t != null
                        orderby t
-                       select new RaycastHit2D { collider = c, distance = t.Value };
+                       select new RaycastHit2D { collider = c };
             return hits.FirstOrDefault();
         }
     }
