@@ -212,7 +212,8 @@ namespace UnityEngine
         public static void Frame()
         {
             frame++;
-            foreach (Rigidbody2D body in Scene().SelectMany(g => g.components).OfType<Rigidbody2D>())
+            List<GameObject> scene = Scene();
+            foreach (Rigidbody2D body in scene.SelectMany(g => g.components).OfType<Rigidbody2D>())
                 body.transform.position += (Vector3)(body.velocity * step);
             if (Input.down[0] && (mouseDownOn = UnderMouse()) != null) SendAll(mouseDownOn, "OnMouseDown");
             if (Input.up[0] && mouseDownOn != null)
@@ -220,7 +221,7 @@ namespace UnityEngine
                 SendAll(mouseDownOn, "OnMouseUp");
                 mouseDownOn = null;
             }
-            List<MonoBehaviour> behaviours = Scene().SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
+            List<MonoBehaviour> behaviours = scene.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
             bool Live(MonoBehaviour b) => b != null && b.enabled && b.gameObject.activeInHierarchy;
             foreach (MonoBehaviour b in behaviours)
                 if (!b.started && Live(b))
@@ -320,7 +321,8 @@ namespace UnityEngine
                 Transform t = g.transform;
                 var line = new StringBuilder();
                 for (Transform p = t.parent; p != null; p = p.parent) line.Append("  ");
-                if (line.Length <= shownFrom) shownFrom = -1;
+                int indent = line.Length;
+                if (indent <= shownFrom) shownFrom = -1;
                 line.Append($"{g.name} [{g.tag}] at {t.position} turn {t.rotation.eulerAngles.z.ToString("0.#", CultureInfo.InvariantCulture)} scale {t.localScale}");
                 foreach (Component c in g.components)
                     line.Append(c switch
@@ -337,8 +339,9 @@ namespace UnityEngine
                         Button => " button",
                         _ => ""
                     });
-                if (shownFrom < 0 && line.ToString().Contains(filter)) shownFrom = line.Length - line.ToString().TrimStart().Length;
-                if (shownFrom >= 0) screen.AppendLine(line.ToString());
+                string text = line.ToString();
+                if (shownFrom < 0 && text.Contains(filter)) shownFrom = indent;
+                if (shownFrom >= 0) screen.AppendLine(text);
             }
             return screen.ToString();
         }
