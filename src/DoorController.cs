@@ -28,7 +28,7 @@ public class DoorController : NetworkBehaviour
         }
     }
 
-    [Command]
+    [Command(requiresAuthority = false)]
     private void CmdToggleDoor()
     {
         isOpen = !isOpen; // Инвертируем состояние двери

@@ -19,8 +19,6 @@ public class GridTest : NetworkBehaviour
         cellSize = size;
 
         GenerateGrid(width, height, size); // Генерация на сервере
-
-        RpcGenerateGrid(width, height, size); // Отправка всем клиентам
     }
 
     [ClientRpc]
@@ -179,7 +177,7 @@ public class GridTest : NetworkBehaviour
         string json = File.ReadAllText(filePath);
         SceneState sceneState = JsonUtility.FromJson<SceneState>(json);
 
-        CmdGenerateGridFromContextMenu(
+        GenerateGrid(
             sceneState.gridState.width,
             sceneState.gridState.height,
             sceneState.gridState.cellSize
@@ -187,12 +185,12 @@ public class GridTest : NetworkBehaviour
 
         foreach (var objState in sceneState.objectsStates)
         {
-            CmdCreateObject(objState.prefabName, objState.position, objState.angle, objState.scale);
+            CmdCreateObject(objState.prefabName, objState.position, objState.angle, objState.scale, connectionToClient);
         }
     }
 
 
-    [Command]
+    [Server]
     private void CmdCreateObject(string prefabName, Vector3 position, float angle, float scale, NetworkConnectionToClient conn = null)
     {
         GameObject objectPrefab = Resources.Load<GameObject>("Prefabs/" + prefabName);

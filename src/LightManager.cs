@@ -46,6 +46,7 @@ public class LightManager : NetworkBehaviour
     {
         Debug.Log("dynamic light is on!");
         player = this.gameObject;
+        StopAllCoroutines();
         StartCoroutine(UpdateLightSourcesCoroutine());
         StartCoroutine(UpdateLightSourcesLightCoroutine());
     }
@@ -72,7 +73,7 @@ public class LightManager : NetworkBehaviour
         {
             CheckVisibilityForLightsInRange();
 
-            yield return new WaitForSeconds(lightUpdateInterval);
+            yield return new WaitForSeconds(checkInterval);
         }
     }
 

@@ -61,6 +61,8 @@ public class QuizManager : MonoBehaviour
             {
                 if (button != null) button.gameObject.SetActive(false);
             }
+            if (inputField != null) inputField.gameObject.SetActive(false);
+            if (submitButton != null) submitButton.gameObject.SetActive(false);
 
             if (quizData.questions[currentQuestionIndex].answers != null)
             {
@@ -102,6 +104,8 @@ public class QuizManager : MonoBehaviour
             {
                 if (button != null) button.gameObject.SetActive(false); // Скрываем кнопки
             }
+            if (inputField != null) inputField.gameObject.SetActive(false);
+            if (submitButton != null) submitButton.gameObject.SetActive(false);
 
             closeButton.gameObject.SetActive(true);
         }

@@ -98,8 +98,8 @@ public static class SceneSetup
         quiz.questions = new[]
         {
             new QuestionData { questionText = "Сколько будет 2 + 2?", answers = new[] { "3", "4", "5" }, correctAnswerIndex = 1 },
-            new QuestionData { questionText = "Какого цвета небо?", answers = new[] { "Зелёное", "Голубое" }, correctAnswerIndex = 1 },
-            new QuestionData { questionText = "Как зовут ведущего игры?" }
+            new QuestionData { questionText = "Как зовут ведущего игры?" },
+            new QuestionData { questionText = "Какого цвета небо?", answers = new[] { "Зелёное", "Голубое" }, correctAnswerIndex = 1 }
         };
         for (int i = 1; i <= 4; i++)
         {

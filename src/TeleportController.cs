@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class TeleportController : NetworkBehaviour
 {
-    [Command]
+    [Command(requiresAuthority = false)]
     public void CmdTeleportTokens()
     {
         Debug.Log("Called CmdTeleportTokens");

@@ -110,6 +110,9 @@ public class WallManager : NetworkBehaviour
                 else
                 {
                     CmdCreateDoor(startPoint, angle, distance);
+
+                    // Finished placing the door, so the next click starts a new one
+                    isPlacing = false;
                 }
             }
         }

@@ -133,7 +133,7 @@ public class GameMasterTests
     public void WallsChainFromClickToClickAndDoorsTooInTheirMode()
     {
         Play.Start();
-        Play.Do("key L", "click 0 0", "click 4 0", "click 4 3", "key L", "key K", "click 8 0", "click 8 2");
+        Play.Do("key L", "click 0 0", "click 4 0", "click 4 3", "key L", "key K", "click 8 0", "click 8 2", "click 12 0", "click 12 2");
         Transform first = Play.Find("Wall(Clone)").transform, second = Play.Find("Wall(Clone)#2").transform;
         Assert.Equal(270, first.rotation.eulerAngles.z, 2);
         Assert.Equal(4 / 1.9f, first.localScale.y, 3);
@@ -141,6 +141,8 @@ public class GameMasterTests
         Assert.Equal(0, second.rotation.eulerAngles.z, 2);
         Assert.Equal(3 / 1.9f, second.localScale.y, 3);
         Assert.Equal("(8.00, 0.00, -0.10)", Play.At("Door(Clone)").ToString());
+        Assert.Equal("(12.00, 0.00, -0.10)", Play.At("Door(Clone)#2").ToString());
+        Assert.False(Play.Has("Door(Clone)#3"));
         Assert.Equal("Door", Play.Get<SaveableObject>("Door(Clone)").prefabName);
     }
 

@@ -80,9 +80,11 @@ public class PlayerTests
         Play.Do("join", "click -1117 -1117");
         Assert.False(Play.Has("Quiz1"));
         Assert.Equal("Сколько будет 2 + 2?", Play.Get<TMP_Text>("Question").text);
-        Play.Do("press Answer2", "press Answer1");
+        Play.Do("press Answer2");
         Assert.Equal("Как зовут ведущего игры?", Play.Get<TMP_Text>("Question").text);
         Play.Do("type Answer Вася", "press Submit");
+        Assert.False(Play.Has("Answer") || Play.Has("Submit"));
+        Play.Do("press Answer1");
         Assert.Equal("Тест завершен! Правильных ответов: 1 из 3", Play.Get<TMP_Text>("Result").text);
         Assert.Equal("1 из 3", Play.Get<TMP_Text>("QuizResult").text);
         Play.Do("press QuizClose");

@@ -128,6 +128,7 @@ namespace UnityEngine
     {
         internal bool awoken, started;
         public void StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 
     public class ScriptableObject : Object

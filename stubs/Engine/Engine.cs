@@ -179,6 +179,8 @@ namespace UnityEngine
             Advance(routine);
         }
 
+        internal static void StopCoroutines(MonoBehaviour owner) => routines.RemoveAll(r => r.owner == owner);
+
         static void Advance(Routine r)
         {
             if (!r.body.MoveNext())

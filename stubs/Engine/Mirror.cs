@@ -9,7 +9,7 @@ using UnityEngine;
 namespace Mirror
 {
     public class SyncVarAttribute : Attribute { public string hook; }
-    public class CommandAttribute : Attribute { }
+    public class CommandAttribute : Attribute { public bool requiresAuthority = true; }
     public class ClientRpcAttribute : Attribute { }
     public class ServerAttribute : Attribute { }
     public class ClientCallbackAttribute : Attribute { }
@@ -51,6 +51,7 @@ namespace Mirror
         public bool isServer => identity?.isServer == true;
         public bool isOwned => identity?.isOwned == true;
         public bool isLocalPlayer => identity?.isLocalPlayer == true;
+        public NetworkConnectionToClient connectionToClient => identity?.connectionToClient;
         public virtual void OnStartServer() { }
     }
 
