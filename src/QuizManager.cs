@@ -47,6 +47,10 @@ public class QuizManager : MonoBehaviour
 
     public void ShowQuestion()
     {
+        // Поле ввода и кнопка отправки видны только у вопроса на заполнение
+        if (inputField != null) inputField.gameObject.SetActive(false);
+        if (submitButton != null) submitButton.gameObject.SetActive(false);
+
         if (currentQuestionIndex < quizData.questions.Length)
         {
             // Отобразить только текстовый вопрос
@@ -61,8 +65,6 @@ public class QuizManager : MonoBehaviour
             {
                 if (button != null) button.gameObject.SetActive(false);
             }
-            if (inputField != null) inputField.gameObject.SetActive(false);
-            if (submitButton != null) submitButton.gameObject.SetActive(false);
 
             if (quizData.questions[currentQuestionIndex].answers != null)
             {
@@ -104,8 +106,6 @@ public class QuizManager : MonoBehaviour
             {
                 if (button != null) button.gameObject.SetActive(false); // Скрываем кнопки
             }
-            if (inputField != null) inputField.gameObject.SetActive(false);
-            if (submitButton != null) submitButton.gameObject.SetActive(false);
 
             closeButton.gameObject.SetActive(true);
         }
