@@ -21,15 +21,6 @@ public class GridTest : NetworkBehaviour
         GenerateGrid(width, height, size); // Генерация на сервере
     }
 
-    [ClientRpc]
-    private void RpcGenerateGrid(int width, int height, float size)
-    {
-        if (!isServer)
-        {
-            GenerateGrid(width, height, size); // Генерация на клиентах
-        }
-    }
-
     public void GenerateGridFromContextMenu(int width, int height, float size)
     {
         if (isServer)
