@@ -176,13 +176,13 @@ public class GridTest : NetworkBehaviour
 
         foreach (var objState in sceneState.objectsStates)
         {
-            CmdCreateObject(objState.prefabName, objState.position, objState.angle, objState.scale, connectionToClient);
+            CreateObject(objState.prefabName, objState.position, objState.angle, objState.scale, connectionToClient);
         }
     }
 
 
     [Server]
-    private void CmdCreateObject(string prefabName, Vector3 position, float angle, float scale, NetworkConnectionToClient conn = null)
+    private void CreateObject(string prefabName, Vector3 position, float angle, float scale, NetworkConnectionToClient conn = null)
     {
         GameObject objectPrefab = Resources.Load<GameObject>("Prefabs/" + prefabName);
         if (objectPrefab == null)
