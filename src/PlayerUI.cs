@@ -75,7 +75,7 @@ public class PlayerUI : MonoBehaviour
 
 
 
-    public void ActivateQuizPanel1(int num)
+    public void ActivateQuizPanel(int num)
     { 
         var obj = num switch
         {

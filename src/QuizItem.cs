@@ -18,7 +18,7 @@ public class QuizItem : MonoBehaviour
     void OnMouseDown()
     {
         // Активируем UI-панель
-        playerUI.ActivateQuizPanel1(num);
+        playerUI.ActivateQuizPanel(num);
         gameObject.SetActive(false);
     }
     
