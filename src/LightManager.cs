@@ -33,7 +33,7 @@ public class LightManager : NetworkBehaviour
         {
             player = this.gameObject;
             StartCoroutine(UpdateLightSourcesCoroutine()); 
-            StartCoroutine(UpdateLightSourcesLightCoroutine());
+            StartCoroutine(CheckVisibilityCoroutine());
         }
 
 
@@ -48,7 +48,7 @@ public class LightManager : NetworkBehaviour
         player = this.gameObject;
         StopAllCoroutines();
         StartCoroutine(UpdateLightSourcesCoroutine());
-        StartCoroutine(UpdateLightSourcesLightCoroutine());
+        StartCoroutine(CheckVisibilityCoroutine());
     }
 
 
@@ -67,7 +67,7 @@ public class LightManager : NetworkBehaviour
         }
     }
 
-    IEnumerator UpdateLightSourcesLightCoroutine()
+    IEnumerator CheckVisibilityCoroutine()
     {
         while (true)
         {
