@@ -29,7 +29,7 @@ public class LightManager : NetworkBehaviour
             return;
         }
 
-        if (base.isLocalPlayer)
+        if (isLocalPlayer)
         {
             player = this.gameObject;
             StartCoroutine(UpdateLightSourcesCoroutine()); 

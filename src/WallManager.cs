@@ -46,7 +46,7 @@ public class WallManager : NetworkBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (!base.isLocalPlayer) // Only allow the local player to run this
+        if (!isLocalPlayer) // Only allow the local player to run this
             return;
 
         if (Input.GetKeyDown(KeyCode.L))
