@@ -130,9 +130,9 @@ public class WallManager : NetworkBehaviour
         GameObject newWall = Instantiate(linePrefab, startPosition, Quaternion.AngleAxis(angle - 90, Vector3.forward));
 
         // adjust height
-        var pos = newWall.transform.localScale;
-        pos.y = distance / 1.9f;
-        newWall.transform.localScale = pos;
+        var scale = newWall.transform.localScale;
+        scale.y = distance / 1.9f;
+        newWall.transform.localScale = scale;
 
         NetworkServer.Spawn(newWall, conn);
 
@@ -150,20 +150,20 @@ public class WallManager : NetworkBehaviour
     [Command]
     void CmdCreateDoor(Vector3 startPosition, float angle, float distance, NetworkConnectionToClient conn = null)
     {
-        // Create a "wall" that spans from startPoint to endPoint
+        // Create a "door" that spans from startPoint to endPoint
 
-        // Instantiate your wall prefab
+        // Instantiate your door prefab
         // This example assumes your prefab is a long thin "Sprite" with a sorting layer set appropriately
-        GameObject newWall = Instantiate(doorPrefab, startPosition, Quaternion.AngleAxis(angle - 90, Vector3.forward));
+        GameObject newDoor = Instantiate(doorPrefab, startPosition, Quaternion.AngleAxis(angle - 90, Vector3.forward));
 
         // adjust height
-        var pos = newWall.transform.localScale;
-        pos.y = distance / 1.9f;
-        newWall.transform.localScale = pos;
+        var scale = newDoor.transform.localScale;
+        scale.y = distance / 1.9f;
+        newDoor.transform.localScale = scale;
 
-        NetworkServer.Spawn(newWall, conn);
+        NetworkServer.Spawn(newDoor, conn);
 
-        SaveableObject script = newWall.GetComponent<SaveableObject>();
+        SaveableObject script = newDoor.GetComponent<SaveableObject>();
         if (script != null)
         {
             script.prefabName = doorPrefab.name;
