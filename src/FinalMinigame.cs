@@ -9,7 +9,7 @@ public class FinalMinigame : NetworkBehaviour
     {
         // Симуляция прохождения мини-игры
         OnMiniGameComplete(true);
-        Debug.Log($"Clicked teleport");
+        Debug.Log("Clicked teleport");
     }
 
     public void OnMiniGameComplete(bool success)

@@ -52,8 +52,7 @@ public class GridTest : NetworkBehaviour
                 GameObject cell = Instantiate(cellPrefab, position, Quaternion.identity, this.transform);
 
                 Vector3 currentScale = cell.transform.localScale;
-                Vector3 newScale = new Vector3(currentScale.x * cellSize, currentScale.y * cellSize, 1);
-                cell.transform.localScale = newScale;
+                cell.transform.localScale = new Vector3(currentScale.x * cellSize, currentScale.y * cellSize, 1);
 
                 if (isServer)
                 {
@@ -93,9 +92,7 @@ public class GridTest : NetworkBehaviour
         int clampedX = Mathf.Clamp(cellX, 0, gridWidth - 1);
         cellY = Mathf.Clamp(cellY, 0, gridHeight - 1);
 
-        Vector3 snappedPosition = new Vector3(clampedX * cellSize, cellY * cellSize, -0.1f);
-        
-        return snappedPosition;
+        return new Vector3(clampedX * cellSize, cellY * cellSize, -0.1f);
     }
 
     [System.Serializable]

@@ -123,7 +123,6 @@ public class QuizManager : MonoBehaviour
 
     public void OnSubmitButton()
     {
-        string userAnswer = inputField.text;
         currentQuestionIndex++;
         ShowQuestion();
     }
