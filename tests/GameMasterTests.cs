@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 1 to 13: the game master's side, typed as a user would.
+// The game master's side, typed as a user would.
 public class GameMasterTests
 {
     static string SavedMap => Application.persistentDataPath + "/sceneState.json";

@@ -5,7 +5,7 @@ using UnityEngine.Rendering.Universal;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 14 to 19: the players' side, typed as a user would.
+// The players' side, typed as a user would.
 public class PlayerTests
 {
     [Fact]

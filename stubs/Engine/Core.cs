@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine core: objects, components, the scene, input, time and the helpers that the game calls.
-// Only the members that the game calls; the behaviours that its jobs rest on are in Engine.cs (see DESIGN.md).
+// Only the members that the game calls; the behaviours that it rests on are in Engine.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;

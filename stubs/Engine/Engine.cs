@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's scene and player loop (not a Unity API): prefabs, Instantiate's copy, the lifecycle
-// messages, coroutines, Destroy at the end of the frame, the mouse, and the typed commands of DESIGN.md through which
+// messages, coroutines, Destroy at the end of the frame, the mouse, and the typed commands of the README through which
 // the player (stubs/Player) and the tests drive the game.
 using System;
 using System.Collections;
@@ -260,7 +260,7 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        // One typed command (DESIGN.md); what it prints is returned. Each command runs at least one frame.
+        // One typed command (see the README); what it prints is returned. Each command runs at least one frame.
         public static string Run(string line)
         {
             string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
